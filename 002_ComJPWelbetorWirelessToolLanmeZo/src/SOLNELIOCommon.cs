@@ -125,6 +125,30 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
         public const byte ExceptionYFGW410Client = 0xFE;
         public const byte ExceptionCantConnet = 0xFD;
 
+        /// <summary>
+        /// Code that SOLNELIOClient passes as the sender of OnException (and as the Function of
+        /// ResponseDataEventArgs). Disconnect, SocketConnectionError and SocketSendError end the
+        /// connection; SocketException reports a framing fault and the link stays up.
+        /// </summary>
+        public enum ExceptionFunction : byte
+        {
+            None = 0x00,
+            SocketException = 0x01,
+            SocketSendError = 0xFD,
+            SocketConnectionError = 0xFE,
+            Disconnect = 0xFF
+        }
+
+        /// <summary>
+        /// Target selector of a device list request, as TARGET_SELECTOR_TAGID and
+        /// TARGET_SELECTOR_ADDRESS.
+        /// </summary>
+        public enum DeviceTargetSelect : byte
+        {
+            DEVICE_TAG_SELECTION = TARGET_SELECTOR_TAGID,
+            DEVICE_ADDRESS_SELECTION = TARGET_SELECTOR_ADDRESS
+        }
+
         //####### 転送処理のためのパラメータ指定
 
         private const uint CRC32POLY = 0x82F63B78;
