@@ -126,6 +126,31 @@ namespace StandIn
 			return null;
 		}
 
+		/// <summary>
+		/// Runs a method of the device. Method 1 of an object reads several of its attributes at
+		/// once: each argument byte names an attribute, and the answer holds each value behind its
+		/// length. Null when the method does not exist or an attribute is missing.
+		/// </summary>
+		public byte[] Execute(Entry device, int port, int objectID, int methodID, byte[] arguments)
+		{
+			if (methodID != 1)
+			{
+				return null;
+			}
+			List<byte> answer = new List<byte>();
+			foreach (byte attribute in arguments)
+			{
+				byte[] value = Read(device, port, objectID, attribute);
+				if (value == null)
+				{
+					return null;
+				}
+				answer.Add((byte)value.Length);
+				answer.AddRange(value);
+			}
+			return answer.ToArray();
+		}
+
 		public static byte[] BigEndian(ushort value)
 		{
 			return new byte[] { (byte)(value >> 8), (byte)value };

@@ -302,17 +302,9 @@ namespace StandIn
 			}
 			byte[] data = requestType == SOLNELIOCommon.GS_REQUEST_TYPE_READ
 				? _data.Read(lease.Device, 2, objectID, memberID)
-				: Execute(lease.Device, objectID, memberID, r.Bytes(r.U16()));
+				: _data.Execute(lease.Device, 2, objectID, memberID, r.Bytes(r.U16()));
 			w.U8(data == null ? FeedbackNotAvailable : (byte)0);
 			w.U16((ushort)(data == null ? 0 : data.Length)).Bytes(data ?? new byte[0]);
-		}
-
-		/// <summary>
-		/// Methods of a device: none yet.
-		/// </summary>
-		private byte[] Execute(Entry device, int objectID, int methodID, byte[] arguments)
-		{
-			return null;
 		}
 
 		private static bool Equal(byte[] a, byte[] b)
