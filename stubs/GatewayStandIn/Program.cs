@@ -44,6 +44,7 @@ namespace StandIn
 			DeviceData data = DeviceData.Load(args[0]);
 			int port = args.Length > 1 ? int.Parse(args[1]) : 4902;
 			TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			listener.Start();
 			Console.WriteLine("gateway stand-in listening on 127.0.0.1:" + port);
 			GatewayStandIn gateway = new GatewayStandIn(data);

@@ -31,13 +31,6 @@ namespace StandIn
 
 		public static void Main(string[] args)
 		{
-			DeviceData data = DeviceData.Load(args[0]);
-			Entry device = data.Find(args[1]);
-			if (device == null || device.Kind != "device")
-			{
-				Console.WriteLine("no device " + args[1]);
-				return;
-			}
 			RestartLatch restart = new RestartLatch();
 			// Unbuffered: a terminal cannot seek, and a buffered stream would send read bytes back.
 			using (FileStream port = new FileStream(args[2], FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1))
@@ -46,6 +39,14 @@ namespace StandIn
 				byte[] frame;
 				while ((frame = ReadFrame(port)) != null)
 				{
+					// The file is read for every frame, so a device changed or swapped in it answers
+					// from then on.
+					DeviceData data = DeviceData.Load(args[0]);
+					Entry device = data.Find(args[1]);
+					if (device == null || device.Kind != "device")
+					{
+						continue;
+					}
 					byte[] answer = Answer(data, device, restart, frame);
 					if (answer != null)
 					{
