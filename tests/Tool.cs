@@ -130,15 +130,45 @@ namespace Tests
 		{
 			Form.BeginInvoke((Action)(() =>
 			{
-				MethodInfo mouseClick = typeof(DataGridView).GetMethod("OnCellMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
-				mouseClick.Invoke(Grid, new object[] { new DataGridViewCellMouseEventArgs(column, row, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
-				if (row >= 0)
+				if (row < 0)
+				{
+					MethodInfo headerClick = typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+					headerClick.Invoke(Grid, new object[] { new DataGridViewCellMouseEventArgs(column, row, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+				}
+				else
 				{
 					MethodInfo click = typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic);
 					click.Invoke(Grid, new object[] { new DataGridViewCellEventArgs(column, row) });
 				}
 			}));
 			Form.Invoke((Action)(() => { }));
+		}
+
+		/// <summary>
+		/// The values of one column with the rows in the order that the grid's SortCompare event
+		/// gives for another, as a header click sorts on Windows. (Mono's grid sorts with its own
+		/// comparison and does not raise the event.)
+		/// </summary>
+		public string[] SortedBy(string column, string show)
+		{
+			return UI(() =>
+			{
+				DataGridViewColumn sortColumn = Grid.Columns[column];
+				MethodInfo raise = typeof(DataGridView).GetMethod("OnSortCompare", BindingFlags.Instance | BindingFlags.NonPublic);
+				System.Collections.Generic.List<int> order = new System.Collections.Generic.List<int>();
+				for (int row = 0; row < Grid.Rows.Count; row++)
+				{
+					int at = order.FindIndex(other =>
+					{
+						DataGridViewSortCompareEventArgs e = new DataGridViewSortCompareEventArgs(sortColumn,
+							Grid[sortColumn.Index, row].Value, Grid[sortColumn.Index, other].Value, row, other);
+						raise.Invoke(Grid, new object[] { e });
+						return e.SortResult < 0;
+					});
+					order.Insert(at < 0 ? order.Count : at, row);
+				}
+				return order.Select(row => Convert.ToString(Grid[show, row].Value)).ToArray();
+			});
 		}
 
 		/// <summary>Picks an item of a drop-down list.</summary>

@@ -1,5 +1,6 @@
 /*
- * A column header cell that draws a checkbox and flips it when the header is clicked. Each click
+ * A column header cell that draws a checkbox and flips it when its column header is clicked (the
+ * grid's ColumnHeaderMouseClick, which every platform's grid raises). Each click
  * raises OnCheckBoxClicked with the new state boxed as the sender, so a handler casts the sender
  * to bool. ChangeCheck sets the state from code without raising the event.
  */
@@ -19,6 +20,11 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 		/// Current check state of the header box.
 		/// </summary>
 		private bool _isChecked = false;
+
+		/// <summary>
+		/// The grid whose header clicks the cell listens to.
+		/// </summary>
+		private DataGridView _grid = null;
 
 		/// <summary>
 		/// Raised after a click has flipped the state.
@@ -60,16 +66,36 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 		}
 
 		/// <summary>
-		/// A click anywhere on the header flips the state and tells the subscribers.
+		/// Follows the grid that the cell belongs to, for its header clicks.
 		/// </summary>
-		protected override void OnMouseClick(DataGridViewCellMouseEventArgs e)
+		protected override void OnDataGridViewChanged()
 		{
+			base.OnDataGridViewChanged();
+			if (_grid != null)
+			{
+				_grid.ColumnHeaderMouseClick -= Grid_ColumnHeaderMouseClick;
+			}
+			_grid = this.DataGridView;
+			if (_grid != null)
+			{
+				_grid.ColumnHeaderMouseClick += Grid_ColumnHeaderMouseClick;
+			}
+		}
+
+		/// <summary>
+		/// A click anywhere on this column's header flips the state and tells the subscribers.
+		/// </summary>
+		private void Grid_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+		{
+			if (e.ColumnIndex != this.ColumnIndex)
+			{
+				return;
+			}
 			ChangeCheck(!_isChecked);
 			if (OnCheckBoxClicked != null)
 			{
 				OnCheckBoxClicked(_isChecked, EventArgs.Empty);
 			}
-			base.OnMouseClick(e);
 		}
 	}
 }
