@@ -1,5 +1,5 @@
 /*
- * Reads the device data file that the gateway and infrared stand-ins answer from. One entry a
+ * Part of the gateway and infrared stand-ins: reads the device data file they answer from. One entry a
  * line, a word for its kind and then key=value fields; '#' starts a comment:
  *   gateway  sessions=1 leases=64                   (limits of the gateway; both optional)
  *   backbone name=BBR-A address=<32 hex> subnet=12
