@@ -275,16 +275,11 @@ namespace StandIn
 			Entry device = null;
 			for (int i = 0; i < count; i++)
 			{
-				byte selector = r.U8();
-				byte tagSize = r.U8();
-				string tag = Encoding.UTF8.GetString(r.Bytes(16), 0, Math.Min((int)tagSize, 16)).TrimEnd('\0');
-				byte[] address = r.Bytes(16);
+				Entry target = ReadTarget(r);
 				r.Bytes(8);
 				if (i == 0)
 				{
-					device = selector == SOLNELIOCommon.TARGET_SELECTOR_TAGID
-						? _data.Devices.Find(d => d.Name == tag)
-						: _data.Devices.Find(d => Equal(d.Address, address));
+					device = target;
 				}
 			}
 
@@ -372,9 +367,16 @@ namespace StandIn
 			return counts;
 		}
 
-		/// <summary>A device chosen by tag (selector 0) or by address.</summary>
-		private Entry Target(byte selector, string tag, byte[] address)
+		/// <summary>
+		/// Reads a target (selector, tag size, 16-byte tag, address) and finds the device it names:
+		/// by tag for selector 0, by address otherwise. Null when there is none.
+		/// </summary>
+		private Entry ReadTarget(Reader r)
 		{
+			byte selector = r.U8();
+			byte tagSize = r.U8();
+			string tag = Encoding.UTF8.GetString(r.Bytes(16), 0, Math.Min((int)tagSize, 16)).TrimEnd('\0');
+			byte[] address = r.Bytes(16);
 			return selector == SOLNELIOCommon.TARGET_SELECTOR_TAGID
 				? _data.Devices.Find(d => d.Name == tag)
 				: _data.Devices.Find(d => Equal(d.Address, address));
@@ -406,10 +408,7 @@ namespace StandIn
 
 		private void Schedule(Reader r, Writer w)
 		{
-			byte selector = r.U8();
-			byte tagSize = r.U8();
-			string tag = Encoding.UTF8.GetString(r.Bytes(16), 0, Math.Min((int)tagSize, 16));
-			Entry device = Target(selector, tag, r.Bytes(16));
+			Entry device = ReadTarget(r);
 			if (device == null)
 			{
 				w.U8((byte)SOLNELIOStatus.YGS_TAG_NOT_FOUND).U8(0).U8(0);
@@ -434,10 +433,7 @@ namespace StandIn
 			List<Entry> devices = new List<Entry>();
 			for (int i = 0; i < count; i++)
 			{
-				byte selector = r.U8();
-				byte tagSize = r.U8();
-				string tag = Encoding.UTF8.GetString(r.Bytes(16), 0, Math.Min((int)tagSize, 16));
-				Entry device = Target(selector, tag, r.Bytes(16));
+				Entry device = ReadTarget(r);
 				if (device != null) devices.Add(device);
 			}
 			w.U8(devices.Count == count ? StatusSuccess : (byte)SOLNELIOStatus.YGS_TAG_NOT_FOUND).U16((ushort)devices.Count);
@@ -453,10 +449,7 @@ namespace StandIn
 
 		private void NeighbourHealth(Reader r, Writer w)
 		{
-			byte selector = r.U8();
-			byte tagSize = r.U8();
-			string tag = Encoding.UTF8.GetString(r.Bytes(16), 0, Math.Min((int)tagSize, 16));
-			Entry device = Target(selector, tag, r.Bytes(16));
+			Entry device = ReadTarget(r);
 			if (device == null)
 			{
 				w.U8((byte)SOLNELIOStatus.YGS_TAG_NOT_FOUND).U16(0);
