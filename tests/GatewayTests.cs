@@ -14,7 +14,7 @@ namespace Tests
 		[Fact]
 		public void ConnectListsDevicesWithTheirDetails()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn gateway = StandIn.Gateway(StandIn.Data()))
@@ -52,7 +52,7 @@ namespace Tests
 		[Fact]
 		public void TagFilterIsCaseSensitiveAndOtherGatewayTypeTakesOtherAddressBytes()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn gateway = StandIn.Gateway(StandIn.Data()))
@@ -72,7 +72,7 @@ namespace Tests
 		[Fact]
 		public void OnlySelectableRowsTickAndNumbersSortAsNumbers()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn gateway = StandIn.Gateway(StandIn.Data()))
@@ -112,7 +112,7 @@ namespace Tests
 		[Fact]
 		public void RestartWritesToTickedDevicesAndAsksTwiceForRouters()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn gateway = StandIn.Gateway(StandIn.Data()))
@@ -147,7 +147,7 @@ namespace Tests
 		[Fact]
 		public void ConnectAgainDisconnectsAndADroppedGatewayIsReported()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn gateway = StandIn.Gateway(StandIn.Data()))
@@ -172,7 +172,7 @@ namespace Tests
 		[Fact]
 		public void NothingListeningRefusedSessionAndFailedLease()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (Tool tool = new Tool())

@@ -23,7 +23,7 @@ namespace Tests
 		[Fact]
 		public void ConnectRestartAndDisconnectOneDevice()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				string data = StandIn.Data();
@@ -62,7 +62,7 @@ namespace Tests
 		[Fact]
 		public void RouterAsksTwiceAndUnsupportedDeviceIsGrey()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn device = StandIn.Infrared(StandIn.Data(), "IR-301"))
@@ -79,7 +79,7 @@ namespace Tests
 					tool.Exit();
 				}
 			});
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn device = StandIn.Infrared(StandIn.Data(), "XT-104"))
@@ -99,7 +99,7 @@ namespace Tests
 		[Fact]
 		public void FailedReadAndSilentPortCloseThePort()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (StandIn device = StandIn.Infrared(StandIn.Data(), "TT-105"))
@@ -114,7 +114,7 @@ namespace Tests
 					tool.Exit();
 				}
 			});
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				// A port where no device answers. While the tool waits, About and Exit do nothing.

@@ -217,7 +217,7 @@ namespace Tests
 					stream.Write(frame, 10, frame.Length - 10);
 					stream.Write(other, 0, other.Length);
 					stream.Write(frame, 0, frame.Length);
-					Thread.Sleep(1000);
+					stream.Read(new byte[1], 0, 1);   // open until the client closes
 				}
 			});
 			serving.Start();
@@ -230,6 +230,35 @@ namespace Tests
 			}
 			serving.Join();
 			server.Stop();
+		}
+
+		[Fact]
+		public void DisposeHoldsWhileTheEndedReceiveDropsTheSocket()
+		{
+			// Dispose's shutdown ends the pending receive, whose Disconnect report drops the
+			// client's socket on another thread while Dispose is still closing it (as the tool's
+			// Connect again does). The two meet now and then, so this runs many times.
+			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+			server.Start();
+			ushort port = (ushort)((IPEndPoint)server.LocalEndpoint).Port;
+			List<TcpClient> peers = new List<TcpClient>();
+			Thread accepting = new Thread(() =>
+			{
+				try { while (true) peers.Add(server.AcceptTcpClient()); }
+				catch (SocketException) { }
+			});
+			accepting.Start();
+			for (int i = 0; i < 1000; i++)
+			{
+				SOLNELIOClient client = new SOLNELIOClient();
+				Assert.True(client.SOLNELIOClientSet("127.0.0.1", port, 500, 500, null));
+				client.StartReadAsyncData();
+				client.Dispose();
+				Assert.False(client.IsConnect);
+			}
+			server.Stop();
+			accepting.Join();
+			peers.ForEach(p => p.Close());
 		}
 
 		[Fact]

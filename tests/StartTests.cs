@@ -1,6 +1,7 @@
 // T1 start, T10 settings, T11 exit and about.
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool;
 using Xunit;
@@ -12,7 +13,7 @@ namespace Tests
 		[Fact]
 		public void StartShowsGatewayLayoutAndRefusesSecondStart()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (Tool tool = new Tool())
@@ -45,10 +46,10 @@ namespace Tests
 		[Fact]
 		public void SettingsComeBackAtNextStart()
 		{
-			string folder = null;
-			ToolDomain.Run(() =>
+			// One working folder for the three starts: each process starts in it.
+			Tool.NewWorkFolder();
+			ToolProcess.Run(() =>
 			{
-				Tool.NewWorkFolder();
 				using (Tool tool = new Tool())
 				{
 					// No file yet: the resource defaults.
@@ -59,7 +60,7 @@ namespace Tests
 				}
 				Assert.Contains("127.0.0.1", File.ReadAllText("ConnectionSetting.xml"));
 			});
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				using (Tool tool = new Tool())
 				{
@@ -69,7 +70,7 @@ namespace Tests
 				}
 				File.WriteAllText("ConnectionSetting.xml", "<CommunicationSettingData><IPAddress>");
 			});
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				using (Tool tool = new Tool())
 				{
@@ -82,7 +83,7 @@ namespace Tests
 		[Fact]
 		public void ExitAsksAndAboutShowsVersion()
 		{
-			ToolDomain.Run(() =>
+			ToolProcess.Run(() =>
 			{
 				Tool.NewWorkFolder();
 				using (Tool tool = new Tool())
@@ -98,6 +99,8 @@ namespace Tests
 					string[] texts = tool.UI(() => about.Controls.OfType<Label>().Select(l => l.Text).ToArray());
 					Assert.Contains(Tool.R("APPLICATION_TITLE"), texts);
 					Assert.Contains(Tool.R("APPLICATION_VERSION_TEXT") + " " + Application.ProductVersion, texts);
+					// ProductVersion is the started program's: when the tool is started, its own version alone.
+					Assert.Equal("1.0.0", typeof(MainForm).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion);
 					Assert.Contains(Tool.R("APPLICATION_COPYRIGHT"), texts);
 					Assert.NotNull(tool.UI(() => about.Controls.OfType<PictureBox>().Single().Image));
 					tool.UI(() => about.Controls.OfType<Button>().Single().PerformClick());

@@ -187,9 +187,32 @@ namespace Tests
 			WaitUntil(() => (box = OpenForms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null, timeout);
 			string[] shown = UI(() => new[] { box.Text, (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box) });
 			UI(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick());
-			// The answer may end the program, and the window with it.
-			Poll(() => !Form.IsHandleCreated || !OpenForms().Contains(box));
+			Poll(() => HasLeft(box));
 			return shown;
+		}
+
+		/// <summary>
+		/// True once the window's thread has returned from the message box, or the answer has ended
+		/// the program. Mono takes a box off the open forms before its modal loop ends, and that loop
+		/// still runs what the test sends to the window: a click sent then would come while the tool
+		/// is still inside the call that asked (busy, its buttons off).
+		/// </summary>
+		private bool HasLeft(Form box)
+		{
+			if (!_ui.IsAlive || !Form.IsHandleCreated)
+			{
+				return true;
+			}
+			IAsyncResult left = Form.BeginInvoke((Func<bool>)(() => !new StackTrace().GetFrames().Any(f => f.GetMethod().DeclaringType == box.GetType())
+				|| Application.OpenForms.Cast<Form>().Any(f => f != box && f.GetType() == box.GetType())));
+			while (!left.AsyncWaitHandle.WaitOne(100))
+			{
+				if (!_ui.IsAlive)
+				{
+					return true;
+				}
+			}
+			return (bool)Form.EndInvoke(left);
 		}
 
 		public Form[] OpenForms()

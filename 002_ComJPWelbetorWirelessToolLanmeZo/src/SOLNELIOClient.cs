@@ -145,6 +145,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 if (disposing)
                 {
                     //Free other managed objects here.
+                    // Read once: the shutdown ends the pending receive, whose Disconnect report
+                    // (CallException) may clear the field while this method still uses the socket.
+                    Socket tcpAsyCl = this.tcpAsyCl;
                     if (tcpAsyCl != null)
                     {
                         if (tcpAsyCl.Connected)
