@@ -50,7 +50,7 @@ namespace Tests
 				if (!process.WaitForExit(180000))
 				{
 					process.Kill();
-					Assert.True(false, "the test process did not end\n" + output);
+					Assert.Fail("the test process did not end\n" + output);
 				}
 				process.WaitForExit();
 				Assert.True(process.ExitCode == 0, output.ToString());

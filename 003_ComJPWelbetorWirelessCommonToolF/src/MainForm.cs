@@ -240,7 +240,9 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
         private uint _sessionID = 0;
 
         /// <summary>
-        /// Transaction ID
+        /// Transaction ID of the awaited request. It is set from the client before the request
+        /// is sent: the confirm is checked on the socket thread and can come before the request
+        /// method returns.
         /// </summary>
         private uint _transactionID = 0;
 
@@ -2809,6 +2811,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
             // The first write is awaited. Its confirm is handled by CheckClientServerConfirm's
             // write branch, where feedback 0 or 34 counts as success.
+            _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.WriteClientServer(_sessionID, _leaseID[dataIndex],
                 1, 3, 0, 0, data1);
 
@@ -2852,6 +2855,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _requestFlag = EnumRequestFlag.Waiting;
             _responseTimer.Start();
 
+            _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.YG_Lease_request(_sessionID, (short)0,
                         (byte)255, _deviceInfoList[listIndex].DeviceTag.Text,
                         (byte)_deviceInfoList[listIndex].DeviceTag.Text.Length, 2);
@@ -2896,6 +2900,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _requestFlag = EnumRequestFlag.Waiting;
             _responseTimer.Start();
 
+            _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.YG_Lease_request(_sessionID, (short)0,
                         (byte)255, deviceTag, (byte)deviceTag.Length, 2);
 
@@ -2935,6 +2940,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _requestFlag = EnumRequestFlag.Waiting;
             _responseTimer.Start();
 
+            _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.YG_Lease_request(_sessionID, (byte)0,
                 leaseID, 0u, networkAddress, (short)0, (byte)255,
                 false, 1);
@@ -2976,6 +2982,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _requestFlag = EnumRequestFlag.Waiting;
             _responseTimer.Start();
 
+            _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.GetClientServerStatus(_sessionID, _leaseID[listIndex],
                 1, 1, 0, 0, false, false, false);
 
@@ -3031,6 +3038,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _requestFlag = EnumRequestFlag.Waiting;
             _responseTimer.Start();
 
+            _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.GetClientServerStatus(_sessionID, _leaseID[listIndex],
                 1, 64, 0, 0, false, false, false);
 
@@ -3085,6 +3093,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _requestFlag = EnumRequestFlag.Waiting;
             _responseTimer.Start();
 
+            _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.GetClientServerStatus(_sessionID, _leaseID[listIndex],
                 1, 103, 0, 0, false, false, false);
 
