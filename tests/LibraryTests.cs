@@ -26,11 +26,11 @@ namespace Tests
 			public readonly List<byte> Exceptions = new List<byte>();
 			public uint Session;
 
-			public Link(ushort port = 4902)
+			public Link(ushort port = 4902, string host = "127.0.0.1")
 			{
 				Client.OnResponseData += (s, e) => { lock (Frames) Frames.Add(e.Data); };
 				Client.OnException += (s, e) => { lock (Frames) Exceptions.Add((byte)s); };
-				Assert.True(Client.SOLNELIOClientSet("127.0.0.1", port, 500, 500, Published));
+				Assert.True(Client.SOLNELIOClientSet(host, port, 500, 500, Published));
 				Client.StartReadAsyncData();
 			}
 
@@ -154,7 +154,7 @@ namespace Tests
 		{
 			Tool.NewWorkFolder();
 			using (StandIn gateway = StandIn.Gateway(StandIn.Data()))
-			using (Link link = new Link())
+			using (Link link = new Link(host: "localhost"))   // a gateway named by its host name
 			{
 				link.Open();
 				SOLNELIOSystemDiagnosticsConfirm diagnostics = new SOLNELIOSystemDiagnosticsConfirm();
@@ -233,6 +233,35 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ASendThatTheGatewayResetsIsReported()
+		{
+			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+			server.Start();
+			ushort port = (ushort)((IPEndPoint)server.LocalEndpoint).Port;
+			Thread serving = new Thread(() =>
+			{
+				server.AcceptTcpClient().Close();   // the client's probe
+				TcpClient peer = server.AcceptTcpClient();
+				peer.LingerState = new LingerOption(true, 0);
+				peer.Close();   // a reset
+			});
+			serving.Start();
+			SOLNELIOClient client = new SOLNELIOClient();
+			List<byte> exceptions = new List<byte>();
+			client.OnException += (s, e) => { lock (exceptions) exceptions.Add((byte)s); };
+			Assert.True(client.SOLNELIOClientSet("127.0.0.1", port, 500, 500, null));
+			serving.Join();
+			// No receive runs, so only the send can tell of the reset.
+			Tool.Poll(() =>
+			{
+				client.YG_Session_request(0, -1);
+				lock (exceptions) return exceptions.Contains((byte)SOLNELIOCommon.ExceptionFunction.SocketSendError);
+			}, 10000);
+			client.Dispose();
+			server.Stop();
+		}
+
+		[Fact]
 		public void DisposeHoldsWhileTheEndedReceiveDropsTheSocket()
 		{
 			// Dispose's shutdown ends the pending receive, whose Disconnect report drops the
@@ -274,6 +303,7 @@ namespace Tests
 			Assert.Equal("0x0a", SOLNELIOCommon.convertbyte2hex(0x0A));
 			Assert.Equal(new byte[] { 0x0A, 0xFF }, SOLNELIOCommon.FromHexString("0aFf"));
 			Assert.Equal("AB", SOLNELIOCommon.trim0(Encoding.ASCII.GetBytes("AB\0CD")));
+			Assert.Equal("流量計", SOLNELIOCommon.trim0(Encoding.UTF8.GetBytes("流量計\0\0")));
 			Assert.Equal("AB", SOLNELIOCommon.trimSpace("AB CD "));
 			Assert.Equal(new DateTime(2026, 12, 15, 10, 15, 0), SOLNELIOCommon.DateTimeSecCorrection(new DateTime(2026, 12, 15, 10, 15, 0)));
 			Assert.Equal(new DateTime(2026, 12, 15, 10, 16, 0), SOLNELIOCommon.DateTimeSecCorrection(new DateTime(2026, 12, 15, 10, 15, 1)));

@@ -100,10 +100,12 @@ namespace Com.JP.Welbetor.Wireless.Tool.IrDAComLib
 
         /// <summary>
         /// Opens at 9600 baud with 8 data bits, no parity and one stop bit; the timeouts are in
-        /// milliseconds. Resetting the access time forces a wake-up before the first frame.
+        /// milliseconds. The port it replaces is released first. Resetting the access time forces
+        /// a wake-up before the first frame.
         /// </summary>
         public void Open(string portName, int readTimeout, int writeTimeout)
         {
+            _serialPort.Dispose();
             _serialPort = new SerialPort(portName, 9600, Parity.None, 8, StopBits.One)
             {
                 ReadTimeout = readTimeout,

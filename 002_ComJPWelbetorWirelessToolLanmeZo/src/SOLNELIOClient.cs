@@ -73,9 +73,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
         /// </summary>
         private bool _isConnect = false;
         /// <summary>
-        /// Null until Connect. CallException sets it to null on a Disconnect report; after that
-        /// WriteAsyncData and StartReadAsyncData no longer use the socket, and their reports are
-        /// dropped by CallException's early return.
+        /// Null until Connect. CallException closes it and sets it to null on a Disconnect report;
+        /// after that WriteAsyncData and StartReadAsyncData no longer use the socket, and their
+        /// reports are dropped by CallException's early return.
         /// </summary>
         private Socket tcpAsyCl;
         
@@ -155,11 +155,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                             // Shuts down both directions first, so the peer sees the end of the
                             // stream before the socket is released.
                             tcpAsyCl.Shutdown(SocketShutdown.Both);
-                            if (tcpAsyCl.Connected)
-                            {
-                                tcpAsyCl.Close();
-                            }
                         }
+                        // Released whether or not it is still connected.
+                        tcpAsyCl.Close();
                         // Drops to false whenever a socket object existed, whether or not it was
                         // still connected.
                         _isConnect = false;
@@ -1116,6 +1114,8 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
         /// </summary>
         internal void CallException(byte function, ExceptionDataEventArgs e)
         {
+            // Read once: a report on another thread may clear the field while this one runs.
+            Socket tcpAsyCl = this.tcpAsyCl;
             if (tcpAsyCl == null)
             {
                 return;
@@ -1124,9 +1124,10 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             //Check if disconnected then close connection
             if (function == (byte)SOLNELIOCommon.ExceptionFunction.Disconnect)
             {
-                // Dropping the reference stops later sends and receive starts through this client.
-                // The socket object is not closed here, and _isConnect keeps its value.
-                tcpAsyCl = null;
+                // Closing and dropping the socket stops later sends and receive starts through this
+                // client. _isConnect keeps its value.
+                tcpAsyCl.Close();
+                this.tcpAsyCl = null;
             }
 
             if (OnException != null)
@@ -1277,6 +1278,10 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             catch(Exception error)
             {
                 System.Diagnostics.Trace.WriteLine(error.Message.ToString() + error.StackTrace.ToString());
+                if (tcpAsyCl != null)
+                {
+                    tcpAsyCl.Close();
+                }
                 _isConnect = false;
                 isSucceed = false;
             }
@@ -1284,20 +1289,33 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             return isSucceed;
         }
         /// <summary>
-        /// Makes a throwaway IPv4 connection to check that something accepts on the address and
-        /// port, waiting at most 5000 ms. On failure it raises OnException directly with
-        /// SocketConnectionError and a message of the form "[ip]-[port]", without going through
-        /// CallException's null-socket check.
+        /// Makes a throwaway connection to check that something accepts on the address and port,
+        /// waiting at most 5000 ms. A name is resolved as Connect resolves it, and the probe socket
+        /// takes the address's family. On failure, a name that does not resolve included, it raises
+        /// OnException directly with SocketConnectionError and a message of the form
+        /// "[ip]-[port]", without going through CallException's null-socket check.
         /// </summary>
         public bool ConnectCheck(string ipString, ushort port)
         {
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPAddress ip = IPAddress.Parse(ipString);
-            IAsyncResult result = socket.BeginConnect(ip, port, null, null);
-            bool success = result.AsyncWaitHandle.WaitOne(5000, true);
+            Socket socket = null;
+            IAsyncResult result = null;
+            try
+            {
+                IPAddress ip;
+                if (!IPAddress.TryParse(ipString, out ip))
+                {
+                    ip = Dns.GetHostEntry(ipString).AddressList[0];
+                }
+                socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                result = socket.BeginConnect(ip, port, null, null);
+                bool success = result.AsyncWaitHandle.WaitOne(5000, true);
+            }
+            catch (SocketException)
+            {
+            }
             // Success is read from socket.Connected after the wait rather than from the wait
             // result. The probe socket is closed in both branches.
-            if (socket.Connected)
+            if (socket != null && socket.Connected)
             {
                 socket.EndConnect(result);
                 socket.Close();
@@ -1305,7 +1323,10 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             }
             else
             {
-                socket.Close();
+                if (socket != null)
+                {
+                    socket.Close();
+                }
                 ExceptionDataEventArgs e = new ExceptionDataEventArgs();
                 e.ExceptionMessage = string.Format("[{0}]-[{1}]", ipString, port);
                 if (OnException != null)
@@ -1329,9 +1350,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                     lock (syncLock)
                     {
                         // The lock keeps BeginSend calls from different threads from being issued
-                        // at the same time. Completion goes to OnSend with no state object.
+                        // at the same time. Completion goes to OnSend with the socket as its state.
                         tcpAsyCl.BeginSend(write_data, 0, write_data.Length, SocketFlags.None,
-                                         new AsyncCallback(OnSend), null);
+                                         new AsyncCallback(OnSend), tcpAsyCl);
                     }
                 }
                 catch (SystemException e)
@@ -1352,12 +1373,16 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             }
         }
         /// <summary>
-        /// Reports SocketSendError when the callback sees a result that is not marked complete;
-        /// otherwise it does nothing.
+        /// Ends the send on the socket that started it, and reports SocketSendError when the send
+        /// failed; otherwise it does nothing.
         /// </summary>
         private void OnSend(IAsyncResult result)
         {
-            if (!result.IsCompleted)
+            try
+            {
+                ((Socket)result.AsyncState).EndSend(result);
+            }
+            catch (SystemException)
             {
                 ExceptionDataEventArgs eventArg = new ExceptionDataEventArgs();
                 eventArg.ExceptionMessage = "Exception on Socket.Send";

@@ -194,8 +194,8 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             // The table is built on the first call and reused by every later call.
             if (!crcTableinit)
             {
-                crcTableinit = true;
                 makeCRCtable();
+                crcTableinit = true;
             }
 
 
@@ -244,14 +244,12 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
         }
 
         /// <summary>
-        /// Decodes the whole array as UTF-8, finds the first NUL character, keeps that many bytes
-        /// and decodes them again; with no NUL, all bytes are kept. The NUL's position is a
-        /// character index used as a byte count, and the two agree when the text before it is
-        /// single-byte UTF-8. Example: bytes of "AB\0C" give "AB".
+        /// Finds the first NUL byte, keeps the bytes before it and decodes them as UTF-8; with no
+        /// NUL, all bytes are kept. Example: bytes of "AB\0C" give "AB".
         /// </summary>
         public static string trim0(byte[] srcData)
         {
-            int index = System.Text.Encoding.UTF8.GetString(srcData).IndexOf("\0");
+            int index = Array.IndexOf(srcData, (byte)0);
             if (index == -1)
             {
                 index = srcData.Length;
@@ -424,11 +422,14 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 CheckPathExists = true
             };
 
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (dialog)
             {
-                return (dialog.FileName);
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    return (dialog.FileName);
+                }
+                else return string.Empty;
             }
-            else return string.Empty;
         }
 
         /// <summary>
@@ -447,11 +448,14 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 CheckPathExists = true
             };
 
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (dialog)
             {
-                return (dialog.FileName);
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    return (dialog.FileName);
+                }
+                else return string.Empty;
             }
-            else return string.Empty;
         }
 
         /// <summary>
@@ -473,11 +477,14 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 CheckPathExists = true
             };
 
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (dialog)
             {
-                return (dialog.FileName);
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    return (dialog.FileName);
+                }
+                return ("");
             }
-            return ("");
         }
 
     }

@@ -12,7 +12,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
     {
         public SOLNELIOExecuteRequest(int dataSize)
         {
-            RequestLen = (byte)dataSize;
+            RequestLen = (ushort)dataSize;
             RequestData = new byte[dataSize];
         }
 

@@ -292,7 +292,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
         public int GetDataDize()
         {
-            return (2 + 2 + 4 + 2) + LinkList[0].GetDataDize() * NumberOfLinks;
+            return (2 + 2 + 4 + 2) + new SOLNELIOScheduleReportLink().GetDataDize() * NumberOfLinks;
         }
     }
 

@@ -224,6 +224,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             return (8
                         + 1
                         + 1
+                        + 1
                         + 4
                         + 4);
         }
