@@ -201,6 +201,17 @@ namespace Tests
 						tool.ClickCell(0, third);
 						Assert.False((bool)tool.Cell("Check", third));
 					}
+
+					// Two devices with one tag in one subnet end the connect: its client is let go,
+					// so the gateway going down later is no longer this tool's.
+					using (StandIn gateway = StandIn.Gateway(StandIn.Data(null, "device tag=FT-101 address=fd0000000000000000112233445501ff role=1 join=20 parent=BBR-A ident=0000000100000001 radio=R1.01 sensor=S2.00 battery=300")))
+					{
+						tool.ConnectGateway();
+						Assert.Equal(0, tool.UI(() => tool.Grid.Rows.Count));
+						gateway.Dispose();
+						System.Threading.Thread.Sleep(2000);
+						Assert.NotEqual(Tool.R("TOOLSTATUS_CONNECTIONLOST"), tool.Status);
+					}
 					tool.Exit();
 				}
 			});

@@ -416,6 +416,12 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
         private delegate void changeLabelColorDelegate(Color cColor);
 
         /// <summary>
+        /// delegate for change color of connect button
+        /// </summary>
+        /// <param name="connect">connect or not</param>
+        private delegate void changeColorConnectButtonDelegate(bool connect);
+
+        /// <summary>
         /// delegate for restart device
         /// </summary>
         /// <param name="recvDeviceList">List of Device</param>
@@ -500,10 +506,10 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     return;
                 }
             }
-            else if (m.WParam.ToInt32() == SC_SCREENSAVE || m.WParam.ToInt32() == SC_MONITORPOWER)
+            else if (m.Msg == WM_SYSCOMMAND && ((m.WParam.ToInt64() & 0xFFF0L) == SC_SCREENSAVE || (m.WParam.ToInt64() & 0xFFF0L) == SC_MONITORPOWER))
             {
-                // Any message whose wParam equals the screen-saver or monitor-power command is
-                // dropped here and never reaches default handling.
+                // The screen-saver and monitor-power commands, masked as SC_CLOSE is, are dropped
+                // here and never reach default handling.
                 return;
             }
 
@@ -728,9 +734,11 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                 catch (Exception ex)
                 {
                     // Any exception lands here, including a duplicate key while GWInitialDisp
-                    // builds _IndexDict. Only the two connection flags are reset; the finally
-                    // block clears busy state and stops blinking.
+                    // builds _IndexDict. The client is disposed and the grid emptied, and the two
+                    // connection flags are reset; the finally block clears busy state and stops
+                    // blinking.
                     System.Diagnostics.Debug.WriteLine(ex.Message.ToString() + ex.StackTrace.ToString());
+                    DisconnectGW();
                     _isGWConnect = false;
                     _isSession = false;
                 }
@@ -3747,6 +3755,13 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
         /// <param name="connect">connect or not</param>
         private void ChangeGatewayColorConnectButton(bool connect)
         {
+            // Same marshalling pattern as ChangeLabelColor: a lost connection is reported on the
+            // client's thread.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new changeColorConnectButtonDelegate(ChangeGatewayColorConnectButton), connect);
+                return;
+            }
             if (connect)
             {
                 // Turquoise means connected and Coral disconnected, for both connect buttons.

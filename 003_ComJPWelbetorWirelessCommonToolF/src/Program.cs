@@ -30,6 +30,8 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 				Application.SetCompatibleTextRenderingDefault(false);
 				Application.Run(new MainForm());
 			}
+			// Keeps the mutex from being collected, and so released, while the window runs.
+			GC.KeepAlive(mt);
 				
 		}
 	}
