@@ -493,9 +493,10 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             // Windows uses the low four bits of a WM_SYSCOMMAND wParam internally, so they are
-            // masked off before comparing with SC_CLOSE. This catches the title-bar close, Alt+F4
-            // and the system menu close.
-            if (m.Msg == WM_SYSCOMMAND && (m.WParam.ToInt64() & 0xFFF0L) == SC_CLOSE)
+            // masked off before comparing with the commands. SC_CLOSE catches the title-bar
+            // close, Alt+F4 and the system menu close.
+            long command = m.WParam.ToInt64() & 0xFFF0L;
+            if (m.Msg == WM_SYSCOMMAND && command == SC_CLOSE)
             {
                 // when closing form
                 if (!ExitApplication())
@@ -506,10 +507,10 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     return;
                 }
             }
-            else if (m.Msg == WM_SYSCOMMAND && ((m.WParam.ToInt64() & 0xFFF0L) == SC_SCREENSAVE || (m.WParam.ToInt64() & 0xFFF0L) == SC_MONITORPOWER))
+            else if (m.Msg == WM_SYSCOMMAND && (command == SC_SCREENSAVE || command == SC_MONITORPOWER))
             {
-                // The screen-saver and monitor-power commands, masked as SC_CLOSE is, are dropped
-                // here and never reach default handling.
+                // The screen-saver and monitor-power commands are dropped here and never reach
+                // default handling.
                 return;
             }
 
