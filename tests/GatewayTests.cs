@@ -1,5 +1,5 @@
-// T2 gateway connect, T3 tag filter, T4 select and sort, T5 restart, T6 disconnect, against the
-// gateway stand-in, and the error paths they rest on.
+// Gateway connect, tag filter, select and sort, restart and disconnect, against the gateway
+// stand-in, and the error paths they rest on.
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;

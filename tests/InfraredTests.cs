@@ -1,4 +1,4 @@
-// T7 infrared connect, T8 restart, T9 disconnect, against the infrared device stand-in on a
+// Infrared connect, restart and disconnect, against the infrared device stand-in on a
 // pseudo-terminal (COM3 in the working folder), and the error paths they rest on. The test host
 // runs with the preload library of stubs/InfraredStandIn (see README), which lets Mono open the
 // pseudo-terminal as a serial port.

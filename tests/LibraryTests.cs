@@ -1,5 +1,5 @@
-// L1 infrared execute and frame checks, L2 gateway reports, L3 gateway services, L4 common
-// helpers, through the libraries' own classes against the stand-ins, and the receive path's
+// Infrared execute and frame checks, gateway reports, gateway services and the common helpers,
+// through the libraries' own classes against the stand-ins, and the receive path's
 // framing rules.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// T1 start, T10 settings, T11 exit and about.
+// Start, settings, exit and about.
 using System.IO;
 using System.Linq;
 using System.Reflection;

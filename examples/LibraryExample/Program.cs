@@ -1,12 +1,12 @@
 /*
  * Example of the library calls that the tool does not make, as a caller of the libraries makes
  * them, printing what the confirm classes parsed:
- *   L1 IrDAComLib: a read, an execute (method 1 reads several attributes) and a frame check;
- *   L2 LanmeZo reports: schedule by tag and by address, device health by list, neighbour
+ *   IrDAComLib: a read, an execute (method 1 reads several attributes) and a frame check;
+ *   LanmeZo reports: schedule by tag and by address, device health by list, neighbour
  *      health, network health;
- *   L3 LanmeZo services: system diagnostics, time (get, set, get), alert subscription and the
+ *   LanmeZo services: system diagnostics, time (get, set, get), alert subscription and the
  *      alert notifications, a client/server execute, a publish frame from the publish queue;
- *   L4 SOLNELIOCommon helpers (and, with --dialogs, its CSV and JPG file dialogs).
+ *   SOLNELIOCommon helpers (and, with --dialogs, its CSV and JPG file dialogs).
  * Usage: mono LibraryExample.exe [gateway address, 127.0.0.1] [serial port, COM3] [--dialogs]
  */
 using System;
@@ -36,7 +36,7 @@ namespace LibraryExample
 
 		private static void Infrared(string port)
 		{
-			Console.WriteLine("== L1 infrared on " + port);
+			Console.WriteLine("== infrared on " + port);
 			using (IrDACommManager manager = new IrDACommManager(port, 2, 3000))
 			{
 				if (!manager.Open())
@@ -67,7 +67,7 @@ namespace LibraryExample
 
 		private static void Gateway(string address)
 		{
-			Console.WriteLine("== L2/L3 gateway at " + address);
+			Console.WriteLine("== gateway at " + address);
 			Queue<PublishResponseClass> publishQueue = new Queue<PublishResponseClass>();
 			_client = new SOLNELIOClient();
 			_client.OnException += (sender, e) => Console.WriteLine("exception {0}: {1}", sender, e.ExceptionMessage);
@@ -187,7 +187,7 @@ namespace LibraryExample
 
 		private static void Common(bool dialogs)
 		{
-			Console.WriteLine("== L4 common helpers");
+			Console.WriteLine("== common helpers");
 			byte[] check = Encoding.ASCII.GetBytes("123456789");
 			Console.WriteLine("CRC32 of 123456789: 0x{0:X8}", SOLNELIOCommon.getCRC32(check, check.Length));
 			Console.WriteLine("hex: {0} / {1} / {2}", SOLNELIOCommon.ToHexString(new byte[] { 0x0A, 0xFF }), SOLNELIOCommon.To16Strings(new byte[] { 0x0A, 0xFF }), SOLNELIOCommon.convertbyte2hex(0x0A));
