@@ -840,21 +840,21 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
         public void YG_Neighbour_Health_Report_request(uint sessionID, byte[] networkAddress)
         {
             // *************(2.3.20 Neighbour Health Report)******************
-            SOLNELIONeighborHealthReportRequest guestDeviceHealthReportRequest = new SOLNELIONeighborHealthReportRequest();
+            SOLNELIONeighborHealthReportRequest neighborHealthReportRequest = new SOLNELIONeighborHealthReportRequest();
 
-            guestDeviceHealthReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            guestDeviceHealthReportRequest.Header.ServiceType = 7; //1
-            guestDeviceHealthReportRequest.Header.SessionID = sessionID;   //4
-            guestDeviceHealthReportRequest.Header.TransactionID = _transactionID++;   //4
-            guestDeviceHealthReportRequest.Header.DataSize = 0;       //4
-            guestDeviceHealthReportRequest.Header.HeaderCRC = 0;      //4
+            neighborHealthReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
+            neighborHealthReportRequest.Header.ServiceType = 7; //1
+            neighborHealthReportRequest.Header.SessionID = sessionID;   //4
+            neighborHealthReportRequest.Header.TransactionID = _transactionID++;   //4
+            neighborHealthReportRequest.Header.DataSize = 0;       //4
+            neighborHealthReportRequest.Header.HeaderCRC = 0;      //4
 
-            guestDeviceHealthReportRequest.TargetSelector = 1;  //1
-            guestDeviceHealthReportRequest.DeviceTag = new SOLNELIOVisibleString(0);
-            guestDeviceHealthReportRequest.DeviceTag.Size = 0;
-            System.Array.Copy(networkAddress, 0, guestDeviceHealthReportRequest.NetworkAddress.Bytes, 0, 16);               //16
+            neighborHealthReportRequest.TargetSelector = 1;  //1
+            neighborHealthReportRequest.DeviceTag = new SOLNELIOVisibleString(0);
+            neighborHealthReportRequest.DeviceTag.Size = 0;
+            System.Array.Copy(networkAddress, 0, neighborHealthReportRequest.NetworkAddress.Bytes, 0, 16);               //16
 
-            byte[] requestByte = guestDeviceHealthReportRequest.GetBytes();
+            byte[] requestByte = neighborHealthReportRequest.GetBytes();
             WriteAsyncData(requestByte);
         }
 
@@ -1248,8 +1248,8 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             }
             try
             {
-                IPAddress ip_v4;
-                if (!IPAddress.TryParse(ip, out ip_v4))
+                IPAddress address;
+                if (!IPAddress.TryParse(ip, out address))
                 {
                     IPHostEntry hostEntry = Dns.GetHostEntry(ip);
                     ip = hostEntry.AddressList[0].ToString();

@@ -81,7 +81,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             this.aboutAToolStripMenuItem.Name = "aboutAToolStripMenuItem";
             this.aboutAToolStripMenuItem.Size = new System.Drawing.Size(123, 22);
             this.aboutAToolStripMenuItem.Text = "About(&A)";
-            this.aboutAToolStripMenuItem.Click += new System.EventHandler(this.AaboutAToolStripMenuItem_Click);
+            this.aboutAToolStripMenuItem.Click += new System.EventHandler(this.AboutAToolStripMenuItem_Click);
             // 
             // groupBox1
             // 

@@ -1069,7 +1069,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
         /// <summary>
         /// Call version window
         /// </summary>
-        private void AaboutAToolStripMenuItem_Click(object sender, EventArgs e)
+        private void AboutAToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Wait loops pump messages, so the menu can still open during them. The busy flag
             // keeps a modal About dialog from starting in the middle of a connect or restart.
@@ -1159,10 +1159,10 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                 e.Column.Index == (int)Column.DeviceRole ||
                 e.Column.Index == (int)Column.EUI64)
             {
-                // z is the grid that raised the event, used to read formatted text from both rows.
-                DataGridView z = (DataGridView)sender;
-                string v1 = z.Rows[e.RowIndex1].Cells[e.Column.Index].FormattedValue.ToString();
-                string v2 = z.Rows[e.RowIndex2].Cells[e.Column.Index].FormattedValue.ToString();
+                // The formatted text of both rows is read from the grid that raised the event.
+                DataGridView grid = (DataGridView)sender;
+                string v1 = grid.Rows[e.RowIndex1].Cells[e.Column.Index].FormattedValue.ToString();
+                string v2 = grid.Rows[e.RowIndex2].Cells[e.Column.Index].FormattedValue.ToString();
 
                 // result of compare
                 e.SortResult = string.Compare(v1, v2);
@@ -1365,8 +1365,8 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             // The infrared grid reuses the gateway columns and holds exactly one row, whose only
             // initial value is an unchecked Check cell.
             dgvDeviceList.Rows.Clear();
-            object[] f = { false };
-            dgvDeviceList.Rows.Add(f);
+            object[] data = { false };
+            dgvDeviceList.Rows.Add(data);
             // Capturing the colors from a fresh row makes later resets restore the grid's own
             // style instead of the initial Coral field value, which is also the error marker.
             _defaultBackColor = dgvDeviceList.Rows[0].DefaultCellStyle.BackColor;
@@ -1650,10 +1650,10 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
                     OutMessage(Resources.TOOLSTATUS_IR_GETDEVICEINFO);
                     dgvDeviceList.Rows.Clear();
-                    object[] f = { false };
+                    object[] data = { false };
                     // A one-row grid with an unchecked Check cell. The attribute reads fill its
                     // cells one by one as each succeeds.
-                    dgvDeviceList.Rows.Add(f);
+                    dgvDeviceList.Rows.Add(data);
                     dgvDeviceList["Status", 0].Value = Resources.STATUS_GETDEVICEINFO;
                     dgvDeviceList.ClearSelection();
 
@@ -2627,12 +2627,12 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     byte[] srcData = new byte[length - index];
                     Array.Copy(e.Data, index, srcData, 0, length - index);
 
-                    SOLNELIOCommonHeader _header = new SOLNELIOCommonHeader();
-                    _header.SetBytes(srcData);
+                    SOLNELIOCommonHeader header = new SOLNELIOCommonHeader();
+                    header.SetBytes(srcData);
 
                     string mess = string.Format("Received Data ID[{0}] Function[{1}]", e.Id, e.Function);
 
-                    switch (_header.ServiceType)
+                    switch (header.ServiceType)
                     {
                         case 129:       // Session
                             index += CheckSessionConfirm(srcData);
@@ -2654,7 +2654,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
                         // An unknown service type abandons the rest of the buffer.
                         default:
-                            System.Diagnostics.Debug.WriteLine("Not Supported Command ServiceType[" + _header.ServiceType + "]");
+                            System.Diagnostics.Debug.WriteLine("Not Supported Command ServiceType[" + header.ServiceType + "]");
                             index = length;
                             break;
                     }
@@ -3408,8 +3408,8 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             string senFirm = string.Empty;
             // Battery
             string energyLeft = string.Empty;
-            // EUI64 Byte array
-            byte[] eui64Byte = new byte[0];
+            // Identification number
+            byte[] identNo = new byte[0];
 
 
             // Subnet ID
@@ -3429,7 +3429,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             dgvDeviceList["DeviceTag", 0].Value = deviceTag;
 
             // Model name
-            if (!GetIRModelName(ref model, ref eui64Byte))
+            if (!GetIRModelName(ref model, ref identNo))
             {
                 dgvDeviceList["Model", 0].Value = "(Error)";
                 return EnumInfraredStatus.AttributeError;
@@ -3486,8 +3486,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
             // check of Support Device
             dgvDeviceList.ClearSelection();
-            // eui64Byte holds the identification bytes returned by GetIRModelName, not the EUI64.
-            if (!_DataConv.CheckValidDevice(eui64Byte))
+            if (!_DataConv.CheckValidDevice(identNo))
             {
                 return EnumInfraredStatus.NotSupported;
             }
