@@ -458,9 +458,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 }
 
                 leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
-                leaseRequest.GSLeaseParam.TransferMode = (byte)0;    //1     
-                leaseRequest.GSLeaseParam.UpdatePolicy = (byte)0;    //1 
-                leaseRequest.GSLeaseParam.PeriodOrComittedBurst = (short)cb;  //2     cb: 8(Subscription), sec: 500(Publish)
+                leaseRequest.GSLeaseParam.TransferMode = 0;    //1     
+                leaseRequest.GSLeaseParam.UpdatePolicy = 0;    //1 
+                leaseRequest.GSLeaseParam.PeriodOrComittedBurst = cb;  //2     cb: 8(Subscription), sec: 500(Publish)
                 leaseRequest.GSLeaseParam.Stalelimit = staleLimit;      //1     stale limit: Publish: 3
                 leaseRequest.GSLeaseParam.Phase = 0;                           //2
                 leaseRequest.GSLeaseParam.ConnectionInfoSize = 0;   //2
@@ -516,7 +516,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
             leaseRequest.GSLeaseParam.TransferMode = transferMode;    //1     
             leaseRequest.GSLeaseParam.UpdatePolicy = updatePolicy;    //1     updatePolicy
-            leaseRequest.GSLeaseParam.PeriodOrComittedBurst = (short)cb;  //2     cb: 8(Subscription), sec: 500(Publish)
+            leaseRequest.GSLeaseParam.PeriodOrComittedBurst = cb;  //2     cb: 8(Subscription), sec: 500(Publish)
             leaseRequest.GSLeaseParam.Stalelimit = staleLimit;      //1     stale limit: Publish: 3
             leaseRequest.GSLeaseParam.Phase = phase;                           //2
             leaseRequest.GSLeaseParam.ConnectionInfoSize = connectionInfoSize;   //2
@@ -569,7 +569,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
             leaseRequest.GSLeaseParam.TransferMode = 0;    //1     
             leaseRequest.GSLeaseParam.UpdatePolicy = 0;    //1     updatePolicy
-            leaseRequest.GSLeaseParam.PeriodOrComittedBurst = (short)cb;  //2     cb: 8(Subscription), sec: 500(Publish)
+            leaseRequest.GSLeaseParam.PeriodOrComittedBurst = cb;  //2     cb: 8(Subscription), sec: 500(Publish)
             leaseRequest.GSLeaseParam.Stalelimit = staleLimit;      //1     stale limit: Publish: 3
             leaseRequest.GSLeaseParam.Phase = 0;                           //2
             leaseRequest.GSLeaseParam.ConnectionInfoSize = 0;   //2
@@ -900,9 +900,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             }
 
             leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
-            leaseRequest.GSLeaseParam.TransferMode = (byte)0;    //1     
-            leaseRequest.GSLeaseParam.UpdatePolicy = (byte)0;    //1 
-            leaseRequest.GSLeaseParam.PeriodOrComittedBurst = (short)periodOrComittedBurst;  //2     cb: 8(Subscription), sec: 500(Publish)
+            leaseRequest.GSLeaseParam.TransferMode = 0;    //1     
+            leaseRequest.GSLeaseParam.UpdatePolicy = 0;    //1 
+            leaseRequest.GSLeaseParam.PeriodOrComittedBurst = periodOrComittedBurst;  //2     cb: 8(Subscription), sec: 500(Publish)
             leaseRequest.GSLeaseParam.Stalelimit = leaseStalelimit;      //1     stale limit: Publish: 3
             leaseRequest.GSLeaseParam.Phase = 0;                           //2
             leaseRequest.GSLeaseParam.ConnectionInfoSize = 0;   //2
@@ -1090,9 +1090,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 }
 
                 leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
-                leaseRequest.GSLeaseParam.TransferMode = (byte)0;    //1     
-                leaseRequest.GSLeaseParam.UpdatePolicy = (byte)0;    //1 
-                leaseRequest.GSLeaseParam.PeriodOrComittedBurst = (short)cb;  //2     cb: 8(Subscription), sec: 500(Publish)
+                leaseRequest.GSLeaseParam.TransferMode = 0;    //1     
+                leaseRequest.GSLeaseParam.UpdatePolicy = 0;    //1 
+                leaseRequest.GSLeaseParam.PeriodOrComittedBurst = cb;  //2     cb: 8(Subscription), sec: 500(Publish)
                 leaseRequest.GSLeaseParam.Stalelimit = staleLimit;      //1     stale limit: Publish: 3
                 leaseRequest.GSLeaseParam.Phase = 0;                           //2
                 leaseRequest.GSLeaseParam.ConnectionInfoSize = 0;   //2
@@ -1261,8 +1261,8 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 // These socket timeouts are in milliseconds and apply to synchronous Send and
                 // Receive calls; the asynchronous calls used by this class are not limited by
                 // them.
-                tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, (int)sendTimeout);
-                tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, (int)recvTimeout);
+                tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, sendTimeout);
+                tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, recvTimeout);
                 tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
                 tcpAsyCl.Connect(new IPEndPoint(IPAddress.Parse(ip), port));
                 // Windows tcp_keepalive layout of three 32-bit values: enabled 1, first probe
@@ -1308,7 +1308,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 }
                 socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 result = socket.BeginConnect(ip, port, null, null);
-                bool success = result.AsyncWaitHandle.WaitOne(5000, true);
+                result.AsyncWaitHandle.WaitOne(5000, true);
             }
             catch (SocketException)
             {

@@ -235,10 +235,10 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
         /// </summary>
         public static uint RecvCRC(byte[] srcData, int index)
         {
-            uint v0 = (uint)srcData[index];
-            uint v1 = (uint)srcData[index + 1];
-            uint v2 = (uint)srcData[index + 2];
-            uint v3 = (uint)srcData[index + 3];
+            uint v0 = srcData[index];
+            uint v1 = srcData[index + 1];
+            uint v2 = srcData[index + 2];
+            uint v3 = srcData[index + 3];
 
             return (v0 << 24 | v1 << 16 | v2 << 8 | v3);
         }

@@ -2398,7 +2398,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
         {
             // Zeroing the count first means a failed list request leaves no devices from an
             // earlier connect to iterate.
-            _deviceList.NumberOfDevice = (ushort)0;
+            _deviceList.NumberOfDevice = 0;
 
             // Get List
             if (!GetDeviceListReport())
@@ -2415,7 +2415,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
            
             dgvDeviceList.Rows.Clear();
             _deviceInfoList = new List<SOLNELIODevice>();
-            bool ret = true;
 
             #region FilterEvaluation
 
@@ -2454,7 +2453,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                 {
                     afterFilter++;
                     string deviceTag = SOLNELIOCommon.trim0(Encoding.UTF8.GetString(_deviceList.DeviceList[i].DeviceTag.Text));
-                    string model = SOLNELIOCommon.trim0(Encoding.UTF8.GetString(_deviceList.DeviceList[i].Model.Text));
 
                     // DeviceTag filter
                     if (!textFilter.Text.Equals("") && !deviceTag.Contains(textFilter.Text))
@@ -2496,7 +2494,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                 }
             }
 
-            return ret;
+            return true;
         }
         
         /// <summary>
@@ -2630,8 +2628,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     SOLNELIOCommonHeader header = new SOLNELIOCommonHeader();
                     header.SetBytes(srcData);
 
-                    string mess = string.Format("Received Data ID[{0}] Function[{1}]", e.Id, e.Function);
-
                     switch (header.ServiceType)
                     {
                         case 129:       // Session
@@ -2762,7 +2758,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
             leaseConfirm.SetBytes(binData);
 
-            string ret = string.Empty;
             // Only the success path checks the transaction and the timeout; stale or late replies
             // return their size without touching the flag. A nonzero status sets AbnormalEnd
             // whichever request it belonged to.
@@ -2865,8 +2860,8 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _responseTimer.Start();
 
             _transactionID = _YGSAPper.TransactionID;
-            _transactionID = _YGSAPper.YG_Lease_request(_sessionID, (short)0,
-                        (byte)255, _deviceInfoList[listIndex].DeviceTag.Text,
+            _transactionID = _YGSAPper.YG_Lease_request(_sessionID, 0,
+                        255, _deviceInfoList[listIndex].DeviceTag.Text,
                         (byte)_deviceInfoList[listIndex].DeviceTag.Text.Length, 2);
 
             // When receiving a response
@@ -2910,8 +2905,8 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _responseTimer.Start();
 
             _transactionID = _YGSAPper.TransactionID;
-            _transactionID = _YGSAPper.YG_Lease_request(_sessionID, (short)0,
-                        (byte)255, deviceTag, (byte)deviceTag.Length, 2);
+            _transactionID = _YGSAPper.YG_Lease_request(_sessionID, 0,
+                        255, deviceTag, (byte)deviceTag.Length, 2);
 
             // When receiving a response
             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -2950,8 +2945,8 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _responseTimer.Start();
 
             _transactionID = _YGSAPper.TransactionID;
-            _transactionID = _YGSAPper.YG_Lease_request(_sessionID, (byte)0,
-                leaseID, 0u, networkAddress, (short)0, (byte)255,
+            _transactionID = _YGSAPper.YG_Lease_request(_sessionID, 0,
+                leaseID, 0, networkAddress, 0, 255,
                 false, 1);
 
             // When receiving a response
@@ -3017,7 +3012,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     break;
 
                 case EnumRequestFlag.SFCError:
-                    byte i = _tempReadBody.GSResponseData.ServiceFeedbackCode;
                     return false;
 
                 default:
@@ -3071,7 +3065,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     break;
 
                 case EnumRequestFlag.SFCError:
-                    byte i = _tempReadBody.GSResponseData.ServiceFeedbackCode;
                     return false;
 
                 default:
@@ -3126,7 +3119,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     break;
 
                 case EnumRequestFlag.SFCError:
-                    byte i = _tempReadBody.GSResponseData.ServiceFeedbackCode;
                     return false;
 
                 default:
@@ -3248,8 +3240,6 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             byte[] binHeader = new byte[header.GetHeaderSize()];
             Array.Copy(srcData, 0, binHeader, 0, header.GetHeaderSize());
             header.SetBytes(binHeader);
-
-            string ret = string.Empty;
 
             // The body length comes from the fixed session confirm size, not from the header's
             // DataSize.
