@@ -636,7 +636,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                             _isGWConnect = true;
 
                             // Send Session request
-                            _sessionID = 0;
+                            _sessionID = SOLNELIOCommon.SOLNELIO_SESSION_ID_CREATE;
                             // The session is requested with ID 0. CheckSessionConfirm stores the
                             // ID the gateway assigns, and every later request passes it.
                             _requestFlag = EnumRequestFlag.Waiting;
@@ -644,7 +644,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                             // Unlike the later loops, this wait does not test _isGWConnect. An
                             // exception callback ends it by setting AbnormalEnd, and the timer
                             // ends it by setting Timeout.
-                            _YGSAPper.YG_Session_request(_sessionID, -1);
+                            _YGSAPper.YG_Session_request(_sessionID, SOLNELIOCommon.SOLNELIO_SESSION_PERIOD_INFINITE);
 
                             // Until query receive
                             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -1799,12 +1799,12 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     {
                         // The gateway type sets the protocol version on the shared static
                         // SOLNELIOCommon, so it applies to every message built from now on. The
-                        // default type gets 0xf0 and any other type 0x04.
-                        SOLNELIOCommon.SOLNELIO_VERSION = 0xf0;
+                        // default type gets the new version and any other type the old one.
+                        SOLNELIOCommon.SOLNELIO_VERSION = SOLNELIOCommon.SOLNELIO_VERSION_NEW;
                     }
                     else
                     {
-                        SOLNELIOCommon.SOLNELIO_VERSION = 0x04;
+                        SOLNELIOCommon.SOLNELIO_VERSION = SOLNELIOCommon.SOLNELIO_VERSION_OLD;
                     }
 
                     // A new client is created for each connect. DisconnectGW disposes it and sets
@@ -2184,7 +2184,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                 _validDevice[index] = EnumStatus.Non;
 
                 // Exsisting within Network ID
-                if (_deviceInfoList[i].JoinStatus != 20)        // joined
+                if (_deviceInfoList[i].JoinStatus != SOLNELIOCommon.STATUS_JOINED_AND_CONFIGURED)
                 {
                     _validDevice[index] = EnumStatus.NotJoin;
                     data[9] = Resources.STATUS_NOT_JOIN;
@@ -2380,9 +2380,9 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             }
             if (portName.Count > 0)
             {
-                // (int)EnumStatus.Non is 0, so the first port is selected. Initial mode is applied
-                // only when at least one port exists; otherwise the controls stay as they were.
-                cmbPortList.SelectedIndex = (int)EnumStatus.Non;
+                // The first port is selected. Initial mode is applied only when at least one port
+                // exists; otherwise the controls stay as they were.
+                cmbPortList.SelectedIndex = 0;
                 IRFormButtonControl(EnumIRControl.Initial);
             }
         }
@@ -2539,9 +2539,9 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                 }
 
                 comm = _IRComm.WriteRequest(0x02, 0x01, 0x03, attribute, command, rstData, ref recvData);
-                // A 34 from the second write counts as success, as the gateway write confirm does.
-                // A 0 also returns 0, through the else branch.
-                if(comm == 34)
+                // Operation accepted from the second write counts as success, as the gateway write
+                // confirm does. A 0 also returns 0, through the else branch.
+                if(comm == (byte)EnumServiceFeedBackCode.operaionAccepted)
                 {
                     return 0;
                 }
@@ -2573,9 +2573,9 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             // These three codes end the connection. Any pending wait loop ends through
             // AbnormalEnd, the cleared flags stop StartRestart and the detail loop, and the
             // controls return to Initial. Other codes are only logged.
-            if (val == 255 ||
-                val == 254 ||
-                val == 253)
+            if (val == (byte)SOLNELIOCommon.ExceptionFunction.Disconnect ||
+                val == (byte)SOLNELIOCommon.ExceptionFunction.SocketConnectionError ||
+                val == (byte)SOLNELIOCommon.ExceptionFunction.SocketSendError)
             {
                 _responseTimer.Stop();
                 _requestFlag = EnumRequestFlag.AbnormalEnd;
@@ -2589,9 +2589,9 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                 MessageBlink(false);
                 ChangeLabelColor(Color.Red);
 
-                // 255 shows the connection-lost message; 254 and 253 show the cannot-connect
-                // message.
-                if (val == 255)
+                // A disconnect shows the connection-lost message; the two socket errors show the
+                // cannot-connect message.
+                if (val == (byte)SOLNELIOCommon.ExceptionFunction.Disconnect)
                 {
                     OutMessage(Resources.TOOLSTATUS_CONNECTIONLOST);
                 }
@@ -2630,21 +2630,21 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
                     switch (header.ServiceType)
                     {
-                        case 129:       // Session
+                        case (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_SESSION_CON:       // Session
                             index += CheckSessionConfirm(srcData);
                             break;
-                        case 131:       // Device list
+                        case (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_DEVICE_LIST_REPORT_CON:       // Device list
                             index += CheckDeviceListConfirm(srcData);
                             break;
-                        case 130:       // Lease
+                        case (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_LEASE_CON:       // Lease
                             index += CheckLeaseConfirm(srcData);
                             break;
 
-                        case 138:       // Client / Server
+                        case (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_CLIENT_SERVER_CON:       // Client / Server
                             index += CheckClientServerConfirm(srcData);
                             break;
 
-                        case 132:       // Topology report
+                        case (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_TOPOLOGY_REPORT_CON:       // Topology report
                             index += CheckTopologyReportConfirm(srcData);
                             break;
 
@@ -2817,7 +2817,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             // write branch, where feedback 0 or 34 counts as success.
             _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.WriteClientServer(_sessionID, _leaseID[dataIndex],
-                1, 3, 0, 0, data1);
+                SOLNELIOCommon.OID_UAPMO, 3, 0, 0, data1);
 
             // When receiving a response
             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -2841,7 +2841,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             // The second write is not awaited. _transactionID moves to it, so a late confirm for
             // the first write is ignored. The method reports success as soon as this is sent.
             _transactionID = _YGSAPper.WriteClientServer(_sessionID, _leaseID[dataIndex],
-                1, 3, 0, 0, data2);
+                SOLNELIOCommon.OID_UAPMO, 3, 0, 0, data2);
 
             return true;
         }
@@ -2862,7 +2862,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
             _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.YG_Lease_request(_sessionID, 0,
                         255, _deviceInfoList[listIndex].DeviceTag.Text,
-                        (byte)_deviceInfoList[listIndex].DeviceTag.Text.Length, 2);
+                        (byte)_deviceInfoList[listIndex].DeviceTag.Text.Length, SOLNELIOCommon.REMOTE_TSAP_ID);
 
             // When receiving a response
             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -2906,7 +2906,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
             _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.YG_Lease_request(_sessionID, 0,
-                        255, deviceTag, (byte)deviceTag.Length, 2);
+                        255, deviceTag, (byte)deviceTag.Length, SOLNELIOCommon.REMOTE_TSAP_ID);
 
             // When receiving a response
             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -2988,7 +2988,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
             _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.GetClientServerStatus(_sessionID, _leaseID[listIndex],
-                1, 1, 0, 0, false, false, false);
+                SOLNELIOCommon.OID_UAPMO, 1, 0, 0, false, false, false);
 
             // When receiving a response
             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -3043,7 +3043,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
             _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.GetClientServerStatus(_sessionID, _leaseID[listIndex],
-                1, 64, 0, 0, false, false, false);
+                SOLNELIOCommon.OID_UAPMO, SOLNELIOCommon.UAPMO_IDENT_NO, 0, 0, false, false, false);
 
             // When receiving a response
             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -3097,7 +3097,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
 
             _transactionID = _YGSAPper.TransactionID;
             _transactionID = _YGSAPper.GetClientServerStatus(_sessionID, _leaseID[listIndex],
-                1, 103, 0, 0, false, false, false);
+                SOLNELIOCommon.OID_UAPMO, SOLNELIOCommon.UAPMO_ENERGY_LEFT, 0, 0, false, false, false);
 
             // When receiving a response
             while (_requestFlag == EnumRequestFlag.Waiting)
@@ -3206,7 +3206,7 @@ namespace Com.JP.Welbetor.Wireless.Common.Tool.FieldWirelessDeviceRestartTool
                     // For writes, feedback codes 0 and 34 both count as success. Any other code
                     // becomes SFCError.
                     if (_tempWriteBody.GSResponseData.ServiceFeedbackCode == 0 ||
-                        _tempWriteBody.GSResponseData.ServiceFeedbackCode == 34)
+                        _tempWriteBody.GSResponseData.ServiceFeedbackCode == (byte)EnumServiceFeedBackCode.operaionAccepted)
                     {
                         _requestFlag = EnumRequestFlag.NormalEnd;
                     }
