@@ -210,7 +210,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             // are set to 0 here, and the request object's GetBytes produces the bytes that are
             // actually sent.
             deviceHealthReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            deviceHealthReportRequest.Header.ServiceType = 6;   //1
+            deviceHealthReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_DEVICE_HEALTH_REPORT_REQ;   //1
             deviceHealthReportRequest.Header.SessionID = sessionID;   //4
             // Post-increment: when _transactionID is 7, the header gets 7 and the field becomes 8.
             deviceHealthReportRequest.Header.TransactionID = _transactionID++;   //4
@@ -226,7 +226,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             for (int idx = 0; idx < deviceTagList.Count; idx++)
             {
                 deviceHealthReportRequest.RequestList[idx]=new SOLNELIODeviceHealthRequest();
-                deviceHealthReportRequest.RequestList[idx].TargetSelector = 0;  //1
+                deviceHealthReportRequest.RequestList[idx].TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_TAGID;  //1
                 
                 byte[] deviceTag = deviceTagList[idx];
                 int tagSize=0;
@@ -265,13 +265,13 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOScheduleReportRequest scheduleReportRequest = new SOLNELIOScheduleReportRequest();
 
             scheduleReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            scheduleReportRequest.Header.ServiceType = 5;   //1
+            scheduleReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_SCHEDULE_REPORT_REQ;   //1
             scheduleReportRequest.Header.SessionID = sessionID;   //4
             scheduleReportRequest.Header.TransactionID = _transactionID++;   //4
             scheduleReportRequest.Header.DataSize = 0;       //4
             scheduleReportRequest.Header.HeaderCRC = 0;      //4
 
-            scheduleReportRequest.TargetSelector = 0;  //1
+            scheduleReportRequest.TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_TAGID;  //1
             scheduleReportRequest.DeviceTag = new SOLNELIOVisibleString(deviceTagSize);
             System.Array.Copy(deviceTag, 0, scheduleReportRequest.DeviceTag.Text, 0, 16);               //16
             scheduleReportRequest.DeviceTag.Size = deviceTagSize;
@@ -293,13 +293,13 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOScheduleReportRequest scheduleReportRequest = new SOLNELIOScheduleReportRequest();
 
             scheduleReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            scheduleReportRequest.Header.ServiceType = 5;   //1
+            scheduleReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_SCHEDULE_REPORT_REQ;   //1
             scheduleReportRequest.Header.SessionID = sessionID;   //4
             scheduleReportRequest.Header.TransactionID = _transactionID++;   //4
             scheduleReportRequest.Header.DataSize = 0;       //4
             scheduleReportRequest.Header.HeaderCRC = 0;      //4
 
-            scheduleReportRequest.TargetSelector = 1;  //1
+            scheduleReportRequest.TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_ADDRESS;  //1
             scheduleReportRequest.DeviceTag = new SOLNELIOVisibleString(0);
             scheduleReportRequest.DeviceTag.Size = 0;
             System.Array.Copy(networkAddress, 0, scheduleReportRequest.NetworkAddress.Bytes, 0, 16);   //16
@@ -319,7 +319,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             YGAlertSubscriptionRequestCategory alertSubscriptionRequest = new YGAlertSubscriptionRequestCategory(1);
 
             alertSubscriptionRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            alertSubscriptionRequest.Header.ServiceType = 0x13;   //1
+            alertSubscriptionRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_ALERT_SUBSCRIPTION_REQ;   //1
             alertSubscriptionRequest.Header.SessionID = sessionID;   //4
             alertSubscriptionRequest.Header.TransactionID = _transactionID++;   //4
             alertSubscriptionRequest.Header.DataSize = 0;       //4
@@ -380,7 +380,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 }
                 // *************(Client/Server Service)******************
                 getRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-                getRequest.Header.ServiceType = 10;   //1
+                getRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_CLIENT_SERVER_REQ;   //1
                 getRequest.Header.SessionID = sessionID;   //4
                 getRequest.Header.TransactionID = _transactionID++;   //4
                 getRequest.Header.DataSize = 0;       //4
@@ -398,7 +398,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
                 // Request type 3 is what separates this read from the write (4) and execute (5)
                 // requests, which use the same service type 10.
-                getRequest.GSRequestData.RequestType = 3;    //read client/Server
+                getRequest.GSRequestData.RequestType = SOLNELIOCommon.GS_REQUEST_TYPE_READ;    //read client/Server
                 getRequest.GSRequestData.ObjectID = ObjectID;
                 getRequest.GSRequestData.AttributeID = AttributeID;
                 getRequest.GSRequestData.AttrIndex1 = AttrIndex1;
@@ -431,7 +431,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 SOLNELIOLeaseRequest leaseRequest = new SOLNELIOLeaseRequest(addressElementCount);
 
                 leaseRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-                leaseRequest.Header.ServiceType = 2;   //1
+                leaseRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_LEASE_REQ;   //1
                 leaseRequest.Header.SessionID = sessionID;   //4
                 leaseRequest.Header.TransactionID = _transactionID++;   //4
                 leaseRequest.Header.DataSize = 0;       //4
@@ -439,7 +439,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
                 leaseRequest.LeaseID = leaseID;                  //4
                 leaseRequest.LeasePeriod = 0;                       //4
-                leaseRequest.LeaseType = 0;                     //1
+                leaseRequest.LeaseType = SOLNELIOCommon.LEASE_TYPE_CLIENT;                     //1
                 leaseRequest.ProtcolType = 0;                   //1
                 leaseRequest.GSAddrListSize = (byte)addressElementCount;       //1
 
@@ -447,14 +447,14 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 {
                     // Each element keeps whatever the SOLNELIOLeaseRequest constructor gave it,
                     // except for the fields set here.
-                    leaseRequest.GSAddrListElement[i].TargetSelector = 1;           //1     network device: 1
+                    leaseRequest.GSAddrListElement[i].TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_ADDRESS;           //1     network device: 1
                     leaseRequest.GSAddrListElement[i].DeviceTag = new SOLNELIOVisibleString(0);//17
                     leaseRequest.GSAddrListElement[i].DeviceTag.Size = 0;
                     System.Array.Copy(networkAddress, 0, leaseRequest.GSAddrListElement[i].GSNetworkAddress.Bytes, 0, 16);    
-                    leaseRequest.GSAddrListElement[i].RemotePort = 2;            //2     port: 2
-                    leaseRequest.GSAddrListElement[i].RemoteObjectID = 4;      //2     ID:4
-                    leaseRequest.GSAddrListElement[i].LocalPort = 0;                //2
-                    leaseRequest.GSAddrListElement[i].LocalObjectID = 0;            //2
+                    leaseRequest.GSAddrListElement[i].RemotePort = SOLNELIOCommon.REMOTE_TSAP_ID;            //2     port: 2
+                    leaseRequest.GSAddrListElement[i].RemoteObjectID = SOLNELIOCommon.REMOTE_OID;      //2     ID:4
+                    leaseRequest.GSAddrListElement[i].LocalPort = SOLNELIOCommon.LOCAL_TSAP_ID;                //2
+                    leaseRequest.GSAddrListElement[i].LocalObjectID = SOLNELIOCommon.LOCAL_OID;            //2
                 }
 
                 leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
@@ -489,7 +489,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOLeaseRequest leaseRequest = new SOLNELIOLeaseRequest(addressElementCount);
 
             leaseRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            leaseRequest.Header.ServiceType = 2;   //1
+            leaseRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_LEASE_REQ;   //1
             leaseRequest.Header.SessionID = sessionID;   //4
             leaseRequest.Header.TransactionID = _transactionID++;   //4
             leaseRequest.Header.DataSize = 0;       //4
@@ -497,20 +497,20 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
             leaseRequest.LeaseID = leaseID;                  //4
             leaseRequest.LeasePeriod = leasePeriod;                       //4
-            leaseRequest.LeaseType = 0;                     //1
+            leaseRequest.LeaseType = SOLNELIOCommon.LEASE_TYPE_CLIENT;                     //1
             leaseRequest.ProtcolType = protcolType;                   //1
             leaseRequest.GSAddrListSize = (byte)addressElementCount;       //1
 
             for (int i = 0; i < addressElementCount; i++)
             {
-                leaseRequest.GSAddrListElement[i].TargetSelector = 1;           //1     network device: 1
+                leaseRequest.GSAddrListElement[i].TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_ADDRESS;           //1     network device: 1
                 leaseRequest.GSAddrListElement[i].DeviceTag = new SOLNELIOVisibleString(0);//17
                 leaseRequest.GSAddrListElement[i].DeviceTag.Size = 0;
                 System.Array.Copy(networkAddress, 0, leaseRequest.GSAddrListElement[i].GSNetworkAddress.Bytes, 0, 16);
-                leaseRequest.GSAddrListElement[i].RemotePort = 2;            //2     port: 2
-                leaseRequest.GSAddrListElement[i].RemoteObjectID = 4;      //2     ID:4
-                leaseRequest.GSAddrListElement[i].LocalPort = 0;                //2
-                leaseRequest.GSAddrListElement[i].LocalObjectID = 0;            //2
+                leaseRequest.GSAddrListElement[i].RemotePort = SOLNELIOCommon.REMOTE_TSAP_ID;            //2     port: 2
+                leaseRequest.GSAddrListElement[i].RemoteObjectID = SOLNELIOCommon.REMOTE_OID;      //2     ID:4
+                leaseRequest.GSAddrListElement[i].LocalPort = SOLNELIOCommon.LOCAL_TSAP_ID;                //2
+                leaseRequest.GSAddrListElement[i].LocalObjectID = SOLNELIOCommon.LOCAL_OID;            //2
             }
 
             leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
@@ -547,7 +547,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOLeaseRequest leaseRequest = new SOLNELIOLeaseRequest(addressElementCount);
 
             leaseRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            leaseRequest.Header.ServiceType = 2;   //1
+            leaseRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_LEASE_REQ;   //1
             leaseRequest.Header.SessionID = sessionID;   //4
             leaseRequest.Header.TransactionID = _transactionID++;   //4
             leaseRequest.Header.DataSize = 0;       //4
@@ -556,7 +556,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             // Lease ID 0 is sent as given.
             leaseRequest.LeaseID = 0;                  //4
             leaseRequest.LeasePeriod = 0;                       //4
-            leaseRequest.LeaseType = 6;                     //1
+            leaseRequest.LeaseType = SOLNELIOCommon.LEASE_TYPE_ALERT_SUBSCRIPTION;                     //1
             leaseRequest.ProtcolType = 0;                   //1
             leaseRequest.GSAddrListSize = (byte)addressElementCount;       //1
 
@@ -590,7 +590,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOSessionRequest sessionRequest = new SOLNELIOSessionRequest();
 
             sessionRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            sessionRequest.Header.ServiceType = 1;   //1
+            sessionRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_SESSION_REQ;   //1
             sessionRequest.Header.SessionID = sessionID;   //4
             sessionRequest.Header.TransactionID = _transactionID++;   //4
             sessionRequest.Header.DataSize = 0;       //4
@@ -598,7 +598,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
             sessionRequest.SessionPeriod = periodType;   //4(sec)     *3, *10, *15
 
-            sessionRequest.NetworkID = 1;     //2
+            sessionRequest.NetworkID = SOLNELIOCommon.SOLNELIO_NETWORK_ID;     //2
             sessionRequest.DataCRC = 0;           //4
 
             byte[] requestByte = sessionRequest.GetBytes();
@@ -616,7 +616,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOSessionRequest sessionRequest = new SOLNELIOSessionRequest();
 
             sessionRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            sessionRequest.Header.ServiceType = 1;   //1
+            sessionRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_SESSION_REQ;   //1
             sessionRequest.Header.SessionID = sessionID;   //4
             // 0x80000000 is written as given and the counter is not advanced, so the next request
             // uses the value the counter already holds.
@@ -660,7 +660,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOSystemDiagnosticsRequest requestMessage = new SOLNELIOSystemDiagnosticsRequest();
 
             requestMessage.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            requestMessage.Header.ServiceType = 0x7E;   //1
+            requestMessage.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_SYSTEMDIAGNOSTICS_REQ;   //1
             requestMessage.Header.SessionID = sessionID;   //4
             requestMessage.Header.TransactionID = _transactionID++;   //4
             requestMessage.Header.DataSize = 0;       //4
@@ -681,7 +681,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIONetworkHealthReportRequest requestMessage = new SOLNELIONetworkHealthReportRequest();
 
             requestMessage.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            requestMessage.Header.ServiceType = 8; //1
+            requestMessage.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_NETWORK_HEALTH_REPORT_REQ; //1
             requestMessage.Header.SessionID = sessionID;   //4
             requestMessage.Header.TransactionID = _transactionID++;   //4
             requestMessage.Header.DataSize = 0;       //4
@@ -704,7 +704,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIODeviceListReportRequest deviceListReportRequest = new SOLNELIODeviceListReportRequest();
 
             deviceListReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            deviceListReportRequest.Header.ServiceType = 3; //1
+            deviceListReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_DEVICE_LIST_REPORT_REQ; //1
             deviceListReportRequest.Header.SessionID = sessionID;   //4
             deviceListReportRequest.Header.TransactionID = _transactionID++;   //4
             deviceListReportRequest.Header.DataSize = 0;       //4
@@ -747,7 +747,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIODeviceListReportRequest deviceListReportRequest = new SOLNELIODeviceListReportRequest();
 
             deviceListReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            deviceListReportRequest.Header.ServiceType = 3; //1
+            deviceListReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_DEVICE_LIST_REPORT_REQ; //1
             deviceListReportRequest.Header.SessionID = sessionID;   //4
             deviceListReportRequest.Header.TransactionID = _transactionID++;   //4
             deviceListReportRequest.Header.DataSize = 0;       //4
@@ -794,7 +794,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             // Uses the caller's version byte in place of SOLNELIO_VERSION; the rest matches the
             // default list request.
             deviceListReportRequest.Header.Version = headerVersion;    //2
-            deviceListReportRequest.Header.ServiceType = 3; //1
+            deviceListReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_DEVICE_LIST_REPORT_REQ; //1
             deviceListReportRequest.Header.SessionID = sessionID;   //4
             deviceListReportRequest.Header.TransactionID = _transactionID++;   //4
             deviceListReportRequest.Header.DataSize = 0;       //4
@@ -823,7 +823,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             YGTopologyReportRequest topologyReportRequest = new YGTopologyReportRequest();
 
             topologyReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            topologyReportRequest.Header.ServiceType = 4; //1
+            topologyReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_TOPOLOGY_REPORT_REQ; //1
             topologyReportRequest.Header.SessionID = sessionID;   //4
             topologyReportRequest.Header.TransactionID = _transactionID++;   //4
             topologyReportRequest.Header.DataSize = 0;       //4
@@ -843,13 +843,13 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIONeighborHealthReportRequest neighborHealthReportRequest = new SOLNELIONeighborHealthReportRequest();
 
             neighborHealthReportRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            neighborHealthReportRequest.Header.ServiceType = 7; //1
+            neighborHealthReportRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_NEIGHBOR_HEALTH_REPORT_REQ; //1
             neighborHealthReportRequest.Header.SessionID = sessionID;   //4
             neighborHealthReportRequest.Header.TransactionID = _transactionID++;   //4
             neighborHealthReportRequest.Header.DataSize = 0;       //4
             neighborHealthReportRequest.Header.HeaderCRC = 0;      //4
 
-            neighborHealthReportRequest.TargetSelector = 1;  //1
+            neighborHealthReportRequest.TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_ADDRESS;  //1
             neighborHealthReportRequest.DeviceTag = new SOLNELIOVisibleString(0);
             neighborHealthReportRequest.DeviceTag.Size = 0;
             System.Array.Copy(networkAddress, 0, neighborHealthReportRequest.NetworkAddress.Bytes, 0, 16);               //16
@@ -875,7 +875,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             SOLNELIOLeaseRequest leaseRequest = new SOLNELIOLeaseRequest(addressElementCount);
 
             leaseRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-            leaseRequest.Header.ServiceType = 2;   //1
+            leaseRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_LEASE_REQ;   //1
             leaseRequest.Header.SessionID = sessionID;   //4
             leaseRequest.Header.TransactionID = _transactionID++;   //4
             leaseRequest.Header.DataSize = 0;       //4
@@ -889,14 +889,14 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
             for (int i = 0; i < addressElementCount; i++)
             {
-                leaseRequest.GSAddrListElement[i].TargetSelector = 1;           //1     network device: 1
+                leaseRequest.GSAddrListElement[i].TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_ADDRESS;           //1     network device: 1
                 leaseRequest.GSAddrListElement[i].DeviceTag = new SOLNELIOVisibleString(0);//17
                 leaseRequest.GSAddrListElement[i].DeviceTag.Size = 0;
                 System.Array.Copy(networkAddress, 0, leaseRequest.GSAddrListElement[i].GSNetworkAddress.Bytes, 0, 16);                  //16
-                leaseRequest.GSAddrListElement[i].RemotePort = 2;            //2     port: 2
-                leaseRequest.GSAddrListElement[i].RemoteObjectID = 4;      //2     ID:4
-                leaseRequest.GSAddrListElement[i].LocalPort = 0;                //2
-                leaseRequest.GSAddrListElement[i].LocalObjectID = 0;            //2
+                leaseRequest.GSAddrListElement[i].RemotePort = SOLNELIOCommon.REMOTE_TSAP_ID;            //2     port: 2
+                leaseRequest.GSAddrListElement[i].RemoteObjectID = SOLNELIOCommon.REMOTE_OID;      //2     ID:4
+                leaseRequest.GSAddrListElement[i].LocalPort = SOLNELIOCommon.LOCAL_TSAP_ID;                //2
+                leaseRequest.GSAddrListElement[i].LocalObjectID = SOLNELIOCommon.LOCAL_OID;            //2
             }
 
             leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
@@ -926,7 +926,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             if(isTimeSet) //Set time
             {
                 timeRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-                timeRequest.Header.ServiceType = 9;   //1
+                timeRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_TIME_REQ;   //1
                 timeRequest.Header.SessionID = sessionID;   //4
                 timeRequest.Header.TransactionID = _transactionID++;   //4
                 timeRequest.Header.DataSize = 0;       //4
@@ -940,7 +940,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             else // get time
             {
                 timeRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-                timeRequest.Header.ServiceType = 9;   //1
+                timeRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_TIME_REQ;   //1
                 timeRequest.Header.SessionID = sessionID;   //4
                 timeRequest.Header.TransactionID = _transactionID++;   //4
                 timeRequest.Header.DataSize = 0;       //4
@@ -973,7 +973,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
                 // *************(Client/Server Service)******************
                 writeRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-                writeRequest.Header.ServiceType = 10;   //1
+                writeRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_CLIENT_SERVER_REQ;   //1
                 writeRequest.Header.SessionID = sessionID;   //4
                 writeRequest.Header.TransactionID = _transactionID++;   //4
                 writeRequest.Header.DataSize = 0;       //4
@@ -983,7 +983,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 writeRequest.Buffer = 0;
                 writeRequest.TransferMode = 0;
 
-                writeRequest.GSRequestData.RequestType = 4;    //write client/Server
+                writeRequest.GSRequestData.RequestType = SOLNELIOCommon.GS_REQUEST_TYPE_WRITE;    //write client/Server
                 writeRequest.GSRequestData.ObjectID = ObjectID;
                 writeRequest.GSRequestData.AttributeID = AttributeID;
                 writeRequest.GSRequestData.AttrIndex1 = AttrIndex1;
@@ -1020,7 +1020,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
                 // *************(Client/Server Service)******************
                 executeRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-                executeRequest.Header.ServiceType = 10;   //1
+                executeRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_CLIENT_SERVER_REQ;   //1
                 executeRequest.Header.SessionID = sessionID;   //4
                 executeRequest.Header.TransactionID = _transactionID++;   //4
                 executeRequest.Header.DataSize = 0;       //4
@@ -1030,7 +1030,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 executeRequest.Buffer = 0;
                 executeRequest.TransferMode = 0;
 
-                executeRequest.GSRequestData.RequestType = 5;    //Execute client/Server
+                executeRequest.GSRequestData.RequestType = SOLNELIOCommon.GS_REQUEST_TYPE_EXECUTE;    //Execute client/Server
                 executeRequest.GSRequestData.ObjectID = ObjectID;
                 executeRequest.GSRequestData.MethodID = MethodID;
                 executeRequest.GSRequestData.RequestLen = (ushort)(dataSize);
@@ -1062,7 +1062,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 uint transaction = _transactionID;
 
                 leaseRequest.Header.Version = SOLNELIOCommon.SOLNELIO_VERSION;    //2
-                leaseRequest.Header.ServiceType = 2;   //1
+                leaseRequest.Header.ServiceType = (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_LEASE_REQ;   //1
                 leaseRequest.Header.SessionID = sessionID;   //4
                 leaseRequest.Header.TransactionID = _transactionID++;   //4
                 leaseRequest.Header.DataSize = 0;       //4
@@ -1070,13 +1070,13 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
                 leaseRequest.LeaseID = 0;                  //4
                 leaseRequest.LeasePeriod = 0;                       //4
-                leaseRequest.LeaseType = 0;                     //1
+                leaseRequest.LeaseType = SOLNELIOCommon.LEASE_TYPE_CLIENT;                     //1
                 leaseRequest.ProtcolType = 0;                   //1
                 leaseRequest.GSAddrListSize = (byte)addressElementCount;       //1
 
                 for (int i = 0; i < addressElementCount; i++)
                 {
-                    leaseRequest.GSAddrListElement[i].TargetSelector = 0;           //1     network device: 0
+                    leaseRequest.GSAddrListElement[i].TargetSelector = SOLNELIOCommon.TARGET_SELECTOR_TAGID;           //1     network device: 0
                     leaseRequest.GSAddrListElement[i].DeviceTag = new SOLNELIOVisibleString(16);//17
                     // Copies only deviceTagSize bytes, so deviceTag must hold at least that many
                     // and the count must fit the tag text.
@@ -1084,9 +1084,9 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                     leaseRequest.GSAddrListElement[i].DeviceTag.Size = deviceTagSize;
                     leaseRequest.GSAddrListElement[i].GSNetworkAddress = new in6_Addr();
                     leaseRequest.GSAddrListElement[i].RemotePort = remotePort;            //2     port: 2
-                    leaseRequest.GSAddrListElement[i].RemoteObjectID = 4;      //2     ID:4
-                    leaseRequest.GSAddrListElement[i].LocalPort = 0;                //2
-                    leaseRequest.GSAddrListElement[i].LocalObjectID = 0;            //2
+                    leaseRequest.GSAddrListElement[i].RemoteObjectID = SOLNELIOCommon.REMOTE_OID;      //2     ID:4
+                    leaseRequest.GSAddrListElement[i].LocalPort = SOLNELIOCommon.LOCAL_TSAP_ID;                //2
+                    leaseRequest.GSAddrListElement[i].LocalObjectID = SOLNELIOCommon.LOCAL_OID;            //2
                 }
 
                 leaseRequest.GSLeaseParam = new SOLNELIOLeaseParameters();
@@ -1479,10 +1479,12 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
 
                             if (responsebuf[0] == SOLNELIOCommon.SOLNELIO_VERSION)
                             {
-                                // Frames whose service type byte is 0x4B, 0x4E or 0x4F go to the
-                                // publish queue when one was supplied. All other frames, and these
-                                // three when no queue exists, raise OnResponseData.
-                                if ((this._publishSendQueue != null) && ((responsebuf[1] == 0x4B) || (responsebuf[1] == 0x4E) || (responsebuf[1] == 0x4F)))
+                                // Publish indications and subscribe and watchdog timer indications
+                                // go to the publish queue when one was supplied. All other frames,
+                                // and these three when no queue exists, raise OnResponseData.
+                                if ((this._publishSendQueue != null) && ((responsebuf[1] == (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_PUBLISH_IND) ||
+                                    (responsebuf[1] == (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_SUBSCRIBE_TIMER_IND) ||
+                                    (responsebuf[1] == (byte)enumSOLNELIOServiceType.SOLNELIO_STYPE_WATCHDOG_TIMER_IND)))
                                 {
                                     PublishResponseClass resData = new PublishResponseClass(responsebuf);
 
