@@ -294,9 +294,10 @@ namespace Com.JP.Welbetor.Wireless.Tool.IrDAComLib
                 var retRequestID = srcData[1 + reqIdOffsetInPSDU];
                 SFC = srcData[1 + reqIdOffsetInPSDU + 2];
 
-                // Data is taken only when the ID matches and the code is 0 or 0x22. Otherwise the
-                // code is still passed back, with empty data.
-                if (retRequestID == requestID && (SFC == 0 || SFC == 0x22))
+                // Data is taken only when the ID matches and the code is success or operation
+                // accepted. Otherwise the code is still passed back, with empty data.
+                if (retRequestID == requestID &&
+                    (SFC == (byte)EnumServiceFeedBackCode.success || SFC == (byte)EnumServiceFeedBackCode.operaionAccepted))
                 {
 
                     // With 8-bit addressing this is 9, the index of the length byte. The check
