@@ -222,11 +222,11 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
         /// </summary>
         public static void setCRC(byte[] srcData, uint crcCode)
         {
-            int a = srcData.Length;
-            srcData[a - 1] = (Byte)((crcCode & 0xff000000) >> 24);
-            srcData[a - 2] = (Byte)((crcCode & 0x00ff0000) >> 16);
-            srcData[a - 3] = (Byte)((crcCode & 0x0000ff00) >> 8);
-            srcData[a - 4] = (Byte)(crcCode & 0x000000ff);
+            int length = srcData.Length;
+            srcData[length - 1] = (Byte)((crcCode & 0xff000000) >> 24);
+            srcData[length - 2] = (Byte)((crcCode & 0x00ff0000) >> 16);
+            srcData[length - 3] = (Byte)((crcCode & 0x0000ff00) >> 8);
+            srcData[length - 4] = (Byte)(crcCode & 0x000000ff);
         }
 
         /// <summary>
