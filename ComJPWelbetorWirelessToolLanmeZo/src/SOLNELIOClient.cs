@@ -1248,15 +1248,10 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             }
             try
             {
-                IPAddress address;
-                if (!IPAddress.TryParse(ip, out address))
-                {
-                    IPHostEntry hostEntry = Dns.GetHostEntry(ip);
-                    ip = hostEntry.AddressList[0].ToString();
-                }
+                IPAddress address = ResolveAddress(ip);
                 // The address family follows the resolved address, so an IPv6 literal gets an IPv6
                 // socket.
-                tcpAsyCl = new Socket(IPAddress.Parse(ip).AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                tcpAsyCl = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
                 // These socket timeouts are in milliseconds and apply to synchronous Send and
                 // Receive calls; the asynchronous calls used by this class are not limited by
@@ -1264,7 +1259,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, sendTimeout);
                 tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, recvTimeout);
                 tcpAsyCl.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);
-                tcpAsyCl.Connect(new IPEndPoint(IPAddress.Parse(ip), port));
+                tcpAsyCl.Connect(new IPEndPoint(address, port));
                 // Windows tcp_keepalive layout of three 32-bit values: enabled 1, first probe
                 // after 2000 ms idle, then probes every 200 ms. A silent loss of the gateway then
                 // shows up as a receive error in OnReceive.
@@ -1301,11 +1296,7 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
             IAsyncResult result = null;
             try
             {
-                IPAddress ip;
-                if (!IPAddress.TryParse(ipString, out ip))
-                {
-                    ip = Dns.GetHostEntry(ipString).AddressList[0];
-                }
+                IPAddress ip = ResolveAddress(ipString);
                 socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 result = socket.BeginConnect(ip, port, null, null);
                 result.AsyncWaitHandle.WaitOne(5000, true);
@@ -1334,6 +1325,20 @@ namespace Com.JP.Welbetor.Wireless.Tool.LanmeZo
                 return false;
             }
 
+        }
+
+        /// <summary>
+        /// An address literal as it is; a name gives the first address that DNS returns for it.
+        /// Connect and ConnectCheck both resolve through here, so they reach the same endpoint.
+        /// </summary>
+        private static IPAddress ResolveAddress(string host)
+        {
+            IPAddress address;
+            if (!IPAddress.TryParse(host, out address))
+            {
+                address = Dns.GetHostEntry(host).AddressList[0];
+            }
+            return address;
         }
 
         /// <summary>
